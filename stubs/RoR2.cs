@@ -31,10 +31,6 @@ namespace RoR2
 
         public void MakeAvailable()
         {
-            if (available)
-            {
-                return;
-            }
             available = true;
             Action callbacks = onAvailable;
             onAvailable = null;
