@@ -72,8 +72,8 @@ namespace AllCommandoSkinPack
         }
         private static void BodyCatalogInit()
         {
-            var skinDef = typeof(SkinDef).GetMethod("Awake", BindingFlags.Instance | BindingFlags.NonPublic);
-            HookEndpointManager.Add(skinDef, new Action<Action<SkinDef>, SkinDef>(Nothing));
+            var skinDefAwake = typeof(SkinDef).GetMethod("Awake", BindingFlags.Instance | BindingFlags.NonPublic);
+            HookEndpointManager.Add(skinDefAwake, new Action<Action<SkinDef>, SkinDef>(Nothing));
             AddHuntressBodyHuntressCommandSkin();
             AddMageBodyArtificerCommandSkin();
             AddTreebotBodyRexCommandSkin();
@@ -82,7 +82,7 @@ namespace AllCommandoSkinPack
             AddCommandoBodyCommandoViendSkin();
             AddToolbotBodyMultCommandSkin();
             AddCommandoBodyClassicMandSkin();
-            HookEndpointManager.Remove(skinDef, new Action<Action<SkinDef>, SkinDef>(Nothing));
+            HookEndpointManager.Remove(skinDefAwake, new Action<Action<SkinDef>, SkinDef>(Nothing));
         }
         private static void AddHuntressBodyHuntressCommandSkin()
         {
