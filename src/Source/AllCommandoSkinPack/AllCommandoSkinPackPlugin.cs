@@ -96,14 +96,14 @@ namespace AllCommandoSkinPack
                     InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin because \"" + bodyName + "\" doesn't exist");
                     return;
                 }
-                ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
+                ModelLocator modelLocator = bodyPrefab.GetComponent<ModelLocator>();
 
-                if (!component)
+                if (!modelLocator)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
-                GameObject model = component.modelTransform.gameObject;
+                GameObject model = modelLocator.modelTransform.gameObject;
                 ModelSkinController skinController = model ? model.GetComponent<ModelSkinController>() : null;
 
                 if (!skinController)
@@ -194,14 +194,14 @@ namespace AllCommandoSkinPack
                     InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin because \"" + bodyName + "\" doesn't exist");
                     return;
                 }
-                ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
+                ModelLocator modelLocator = bodyPrefab.GetComponent<ModelLocator>();
 
-                if (!component)
+                if (!modelLocator)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
-                GameObject model = component.modelTransform.gameObject;
+                GameObject model = modelLocator.modelTransform.gameObject;
                 ModelSkinController skinController = model ? model.GetComponent<ModelSkinController>() : null;
 
                 if (!skinController)
@@ -280,14 +280,14 @@ namespace AllCommandoSkinPack
                     InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin because \"" + bodyName + "\" doesn't exist");
                     return;
                 }
-                ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
+                ModelLocator modelLocator = bodyPrefab.GetComponent<ModelLocator>();
 
-                if (!component)
+                if (!modelLocator)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
-                GameObject model = component.modelTransform.gameObject;
+                GameObject model = modelLocator.modelTransform.gameObject;
                 ModelSkinController skinController = model ? model.GetComponent<ModelSkinController>() : null;
 
                 if (!skinController)
@@ -388,14 +388,14 @@ namespace AllCommandoSkinPack
                     InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin because \"" + bodyName + "\" doesn't exist");
                     return;
                 }
-                ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
+                ModelLocator modelLocator = bodyPrefab.GetComponent<ModelLocator>();
 
-                if (!component)
+                if (!modelLocator)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
-                GameObject model = component.modelTransform.gameObject;
+                GameObject model = modelLocator.modelTransform.gameObject;
                 ModelSkinController skinController = model ? model.GetComponent<ModelSkinController>() : null;
 
                 if (!skinController)
@@ -479,14 +479,14 @@ namespace AllCommandoSkinPack
                     InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin because \"" + bodyName + "\" doesn't exist");
                     return;
                 }
-                ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
+                ModelLocator modelLocator = bodyPrefab.GetComponent<ModelLocator>();
 
-                if (!component)
+                if (!modelLocator)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
-                GameObject model = component.modelTransform.gameObject;
+                GameObject model = modelLocator.modelTransform.gameObject;
                 ModelSkinController skinController = model ? model.GetComponent<ModelSkinController>() : null;
 
                 if (!skinController)
@@ -582,14 +582,14 @@ namespace AllCommandoSkinPack
                     InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin because \"" + bodyName + "\" doesn't exist");
                     return;
                 }
-                ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
+                ModelLocator modelLocator = bodyPrefab.GetComponent<ModelLocator>();
 
-                if (!component)
+                if (!modelLocator)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
-                GameObject model = component.modelTransform.gameObject;
+                GameObject model = modelLocator.modelTransform.gameObject;
                 ModelSkinController skinController = model ? model.GetComponent<ModelSkinController>() : null;
 
                 if (!skinController)
@@ -675,14 +675,14 @@ namespace AllCommandoSkinPack
                     InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin because \"" + bodyName + "\" doesn't exist");
                     return;
                 }
-                ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
+                ModelLocator modelLocator = bodyPrefab.GetComponent<ModelLocator>();
 
-                if (!component)
+                if (!modelLocator)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
-                GameObject model = component.modelTransform.gameObject;
+                GameObject model = modelLocator.modelTransform.gameObject;
                 ModelSkinController skinController = model ? model.GetComponent<ModelSkinController>() : null;
 
                 if (!skinController)
@@ -751,14 +751,14 @@ namespace AllCommandoSkinPack
                     InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin because \"" + bodyName + "\" doesn't exist");
                     return;
                 }
-                ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
+                ModelLocator modelLocator = bodyPrefab.GetComponent<ModelLocator>();
 
-                if (!component)
+                if (!modelLocator)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
-                GameObject model = component.modelTransform.gameObject;
+                GameObject model = modelLocator.modelTransform.gameObject;
                 ModelSkinController skinController = model ? model.GetComponent<ModelSkinController>() : null;
 
                 if (!skinController)
